@@ -7,13 +7,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using GravityMatch.Animation;
-using Valvilix.Extensions.XNA_40_CompactNET;
-using GravityMatch.Controller;
-using GravityMatch.Video;
-
-using Physics;
-using GravityMatch.Audio;
+using Valvilix.SelveTro.TelriDex;
 
 namespace GravityMatch {
 	class GameWorld {
@@ -488,7 +482,7 @@ namespace GravityMatch {
 										theta = Math.Atan2(coly, colx) - Math.PI;
 										d = Math.Sqrt(colrad - dist);
 
-										vel1 = projectile.velocity;
+										vel1 = new Vector3(projectile.velocity, 0);
 										vel2 = asteroids[i].velocity;
 
 										vx = vel1.X - vel2.X;
@@ -566,13 +560,13 @@ namespace GravityMatch {
 						players[i].AddExternalForce(GravForce);
 
 						if (players[i].position.X < 0 || players[i].position.X > setting_sizeX) {
-							if (players[i].powerupsActive[(int)Variables.PowerupTypes.Bouncy] != 0) {
+							if (players[i].powerupsActive[(int)Variables.PowerupTypes.ShockAbsorber] != 0) {
 								players[i].velocity.X = -players[i].velocity.X;
 							} else {
 								players[i].Kill();
 							}
 						} else if (players[i].position.Y < 0 || players[i].position.Y > setting_sizeY) {
-							if (players[i].powerupsActive[(int)Variables.PowerupTypes.Bouncy] != 0) {
+							if (players[i].powerupsActive[(int)Variables.PowerupTypes.ShockAbsorber] != 0) {
 								players[i].velocity.Y = -players[i].velocity.Y;
 							} else {
 								players[i].Kill();
@@ -607,7 +601,7 @@ namespace GravityMatch {
 							particleStartPositionPort.Y = players[i].position.Y + (thrusterPosition.X * (float)Math.Sin(Angle) + -thrusterPosition.Y * (float)Math.Cos(Angle));
 							particleStartPositionPort.Z = players[i].position.Z + 0.1f;
 
-							if (players[i].powerupsActive[(int)Variables.PowerupTypes.Upgrade] < 1) {
+							if (players[i].powerupsActive[(int)Variables.PowerupTypes.Engine] < 1) {
 								Game1.graphicsEngine.Particles_AddParticle("thruster", particleStartPositionStarboard, ParticleStartVelocity, Variables.PLAYERCOLOR[i].ToVector3());
 								Game1.graphicsEngine.Particles_AddParticle("thruster", particleStartPositionPort, ParticleStartVelocity, Variables.PLAYERCOLOR[i].ToVector3());
 							} else {
@@ -627,7 +621,7 @@ namespace GravityMatch {
 							}
 
 							//ASTEROID COLLITIONS
-							if (players[i].powerupsActive[(int)Variables.PowerupTypes.Intangibility] == 0) {
+							if (players[i].powerupsActive[(int)Variables.PowerupTypes.PhasedShip] == 0) {
 								for (int j = 0; j < Variables.GAMEPLAY_ASTEROIDS_MAX; j++) {
 									if (asteroids[j].alive) {
 										float dx = asteroids[j].position.X - players[i].position.X;
@@ -653,7 +647,7 @@ namespace GravityMatch {
 											players[i].position.X += (float)(Math.Cos(realAngle) * pen);
 											players[i].position.Y += (float)(Math.Sin(realAngle) * pen);
 
-											if (players[i].powerupsActive[(int)Variables.PowerupTypes.Bouncy] == 0) {
+											if (players[i].powerupsActive[(int)Variables.PowerupTypes.ShockAbsorber] == 0) {
 												if (dv > 90f) {
 													asteroids[j].Kill();
 													players[i].Damage(Variables.DamageTypes.Collition);
@@ -1467,9 +1461,9 @@ namespace GravityMatch {
 
 			for (int i = 0; i < Variables.MAX_PLAYERS; i++) {
 				if (players[i].alive) {
-					if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repel] != 0 || players[i].powerupsActive[(int)Variables.PowerupTypes.Attractor] != 0) {
+					if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repeller] != 0 || players[i].powerupsActive[(int)Variables.PowerupTypes.Attractor] != 0) {
 						int strength = 0;
-						if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repel] != 0) {
+						if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repeller] != 0) {
 							strength += Variables.ATTRACTREPELFORCE;
 						}
 						if (players[i].powerupsActive[(int)Variables.PowerupTypes.Attractor] != 0) {

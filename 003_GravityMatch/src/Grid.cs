@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ValvilixGame.Controller;
+using Valvilix.SelveTro.TelriDex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GravityMatch.GameObjects;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Valvilix.Extensions.XNA_40_CompactNET;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Valvilix.SelveTro.TalraVex

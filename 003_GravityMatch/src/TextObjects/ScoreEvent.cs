@@ -10,7 +10,7 @@ namespace GravityMatch.TextObjects
         public ScoreEvent(string text, Vector2 position, SpriteFont font, Color color) : base(text, position, font, color)
         {
             LifeSpan = 800;
-            Alignment = Alignment.CENTER;
+            Alignment = Alignment.Center;
         }
 
         protected override void alphaStrategy()

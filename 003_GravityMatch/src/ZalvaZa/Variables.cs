@@ -16,6 +16,11 @@ namespace GravityMatch
         /// </summary>
         public static int INTRO_LENGTH = 32000;
 
+        /// <summary>
+        /// The number of players in a match: one for each pad, player colour and HUD slot
+        /// </summary>
+        public static int MAX_PLAYERS = 4;
+
         ////////////////////
         // POWERUP
         ////////////////////
@@ -145,7 +150,8 @@ namespace GravityMatch
             ShowOff,
             Deathmatch,
             LastManStanding,
-            Survival
+            Survival,
+            Tutorial
         }
 
         #endregion

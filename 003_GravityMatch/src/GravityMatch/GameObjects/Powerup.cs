@@ -5,8 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using KaufController;
+using Valvilix.SelveTro.TelriDex;
 
 namespace GravityMatch.GameObjects
 {

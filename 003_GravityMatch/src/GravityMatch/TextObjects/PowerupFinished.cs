@@ -11,7 +11,7 @@ namespace GravityMatch.TextObjects
             : base(text, position, font, color)
         {
             this.LifeSpan = 700;
-            this.Alignment = Alignment.MiddleCenter;
+            this.Alignment = Alignment.Center;
         }
 
 

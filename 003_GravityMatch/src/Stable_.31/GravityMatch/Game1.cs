@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Valvilix.SelveTro.ElberaController;
+using Valvilix.SelveTro.TelriDex;
 using Valvilix.SelveTro.MelraNex;
 using Valvilix.SelveTro.DordaZo;
 using Valvilix.SelveTro.TalraVex;
@@ -22,7 +22,7 @@ namespace GravityMatch
     public class Game1 : Microsoft.Xna.Framework.Game
     {
         public static ControllerManager input;
-        public static ElberaGraphics graphicsEngine;
+        public static KaufGraphics graphicsEngine;
         public static Models models;
         public static Fonts fonts;
         public static Sprites sprites;
@@ -114,7 +114,7 @@ namespace GravityMatch
         protected override void Initialize()
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
-            graphicsEngine = new ElberaGraphics(graphics.GraphicsDevice);
+            graphicsEngine = new KaufGraphics(graphics.GraphicsDevice);
             input = new ControllerManager();
             models = new Models();
             fonts = new Fonts();

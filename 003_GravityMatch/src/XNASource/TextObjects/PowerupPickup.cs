@@ -14,7 +14,7 @@ namespace GravityMatch.TextObjects
             : base(text, position, font, color)
         {
             LifeSpan = 700;
-            Alignment = Alignment.Centered;
+            Alignment = Alignment.Center;
         }
 
         protected override void alphaStrategy()

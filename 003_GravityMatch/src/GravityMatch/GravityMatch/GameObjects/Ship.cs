@@ -92,7 +92,7 @@ namespace GravityMatch.GameObjects
 
             if (disabledTimer < 1)
             {
-                if (powerupsActive[(int)Variables.PowerupTypes.EnergyCapsule] > 0)  { energy += seconds * (Variables.SHIP_ENERGYFILLRATE_UPGRADED + deltaEnergy); }
+                if (powerupsActive[(int)Variables.PowerupTypes.Energyrate] > 0)  { energy += seconds * (Variables.SHIP_ENERGYFILLRATE_UPGRADED + deltaEnergy); }
                 else { energy += seconds * (Variables.SHIP_ENERGYFILLRATE + deltaEnergy); }
             }
             if(energy > Variables.SHIP_MAXENERGY) { energy = Variables.SHIP_MAXENERGY; }
@@ -107,7 +107,7 @@ namespace GravityMatch.GameObjects
             position.Y += velocity.Y * seconds;
             rotation.Z += deltaRotation;
 
-            if (powerupsActive[(int)Variables.PowerupTypes.Cloaking] != 0) { alpha = 0.3f; }
+            if (powerupsActive[(int)Variables.PowerupTypes.PhasedShip] != 0) { alpha = 0.3f; }
             else { alpha = 1; }
 
             shield.position = position;
@@ -121,7 +121,7 @@ namespace GravityMatch.GameObjects
             }
 
             if (shieldVisibleTimer > 0) { shieldVisibleTimer -= Milliseconds; }
-            if (emBulletTimer > 0) { emBulletTimer -= ((powerupsActive[(int)Variables.PowerupTypes.FireRate])>0)?Milliseconds*2:Milliseconds; }
+            if (emBulletTimer > 0) { emBulletTimer -= ((powerupsActive[(int)Variables.PowerupTypes.Firingrate])>0)?Milliseconds*2:Milliseconds; }
             if(disabledTimer > 0)  { disabledTimer-=Milliseconds; }
             if (powerupsActive[(int)Variables.PowerupTypes.Turret] > 0)
             {
@@ -190,7 +190,7 @@ namespace GravityMatch.GameObjects
 
         public void Input()
         {
-            bool engineUpgradeActive = (powerupsActive[(int)Variables.PowerupTypes.EngineUpgrade] > 0);
+            bool engineUpgradeActive = (powerupsActive[(int)Variables.PowerupTypes.Engine] > 0);
 
             string s = null;
             if (Game1.input.ButtonPressed(Microsoft.Xna.Framework.Input.Buttons.LeftShoulder, playerIndex))
@@ -278,7 +278,7 @@ namespace GravityMatch.GameObjects
         private void Thruster(float Amount)
         {
             if (energy < 1) { return; }
-            if (powerupsActive[(int)Variables.PowerupTypes.EngineUpgrade] > 0)
+            if (powerupsActive[(int)Variables.PowerupTypes.Engine] > 0)
             {
                 force.X += Variables.SHIP_THRUSTFORCE * (float)Math.Cos(rotation.Z) * Variables.SHIP_ENGINEUPGRADE_MULTIPLIER * Amount;
                 force.Y += Variables.SHIP_THRUSTFORCE * (float)Math.Sin(rotation.Z) * Variables.SHIP_ENGINEUPGRADE_MULTIPLIER * Amount;
@@ -309,7 +309,7 @@ namespace GravityMatch.GameObjects
 
                 Game1.input.SetVibration(playerIndex, 0f, 0.5f, 40);
 
-                Variables.DamageTypes damageType = (powerupsActive[(int)Variables.PowerupTypes.Damage3]>0)?Variables.DamageTypes.EMBulletMk3:((powerupsActive[(int)Variables.PowerupTypes.Damage2] > 0)?Variables.DamageTypes.EMBulletMk2:Variables.DamageTypes.EMBulletMk1);
+                Variables.DamageTypes damageType = (powerupsActive[(int)Variables.PowerupTypes.DamageII]>0)?Variables.DamageTypes.EMBulletMk3:((powerupsActive[(int)Variables.PowerupTypes.DamageI] > 0)?Variables.DamageTypes.EMBulletMk2:Variables.DamageTypes.EMBulletMk1);
 
                 switch (damageType)
                 {
@@ -318,25 +318,25 @@ namespace GravityMatch.GameObjects
                     case (Variables.DamageTypes.EMBulletMk3): Game1.sound.PlayEffect("lasermk3", soundPosition, 0f); break;
                 }
 
-                if (powerupsActive[(int)Variables.PowerupTypes.Shatter] != 0)
+                if (powerupsActive[(int)Variables.PowerupTypes.Multishot] != 0)
                 {
-                    world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
-                    world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
+                    world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
+                    world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
                     bulletsFired += 2;
-                    if (powerupsActive[(int)Variables.PowerupTypes.FrontShot] != 0)   {   FireSideBullet(true, damageType); FireSideBullet(false, damageType); }
+                    if (powerupsActive[(int)Variables.PowerupTypes.Sideshot] != 0)   {   FireSideBullet(true, damageType); FireSideBullet(false, damageType); }
                 }
                 else if (fireRight)
                 {
-                    world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
-                    if (powerupsActive[(int)Variables.PowerupTypes.FrontShot] != 0) { FireSideBullet(true, damageType); }
+                    world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
+                    if (powerupsActive[(int)Variables.PowerupTypes.Sideshot] != 0) { FireSideBullet(true, damageType); }
                     fireRight = false;
                     bulletsFired++;
 
                 }
                 else
                 {
-                    world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
-                    if (powerupsActive[(int)Variables.PowerupTypes.FrontShot] != 0) { FireSideBullet(false, damageType); }
+                    world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z), (float)Math.Sin(rotation.Z)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
+                    if (powerupsActive[(int)Variables.PowerupTypes.Sideshot] != 0) { FireSideBullet(false, damageType); }
                     fireRight = true;
                     bulletsFired++;
                 }
@@ -347,7 +347,7 @@ namespace GravityMatch.GameObjects
 
         private void FireTurret()
         {
-            Variables.DamageTypes damageType = (powerupsActive[(int)Variables.PowerupTypes.Damage3] > 0) ? Variables.DamageTypes.EMBulletMk3 : ((powerupsActive[(int)Variables.PowerupTypes.Damage2] > 0) ? Variables.DamageTypes.EMBulletMk2 : Variables.DamageTypes.EMBulletMk1);
+            Variables.DamageTypes damageType = (powerupsActive[(int)Variables.PowerupTypes.DamageII] > 0) ? Variables.DamageTypes.EMBulletMk3 : ((powerupsActive[(int)Variables.PowerupTypes.DamageI] > 0) ? Variables.DamageTypes.EMBulletMk2 : Variables.DamageTypes.EMBulletMk1);
 
             int target = -1;
             float targetDistance = float.MaxValue;
@@ -372,9 +372,9 @@ namespace GravityMatch.GameObjects
                 double targetRotation = Math.Atan2(y, x) - Math.PI;
                 Vector2 velocity = new Vector2((float)(Math.Cos(targetRotation) * Variables.EMGUN_BULLETSPEED), (float)(Math.Sin(targetRotation) * Variables.EMGUN_BULLETSPEED));
 
-                world.bullets.Add(new Bullet(new Vector2(position.X, position.Y), velocity, playerIndex, damageType, world, (powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0), (powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0)));
+                world.bullets.Add(new Bullet(new Vector2(position.X, position.Y), velocity, playerIndex, damageType, world, (powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0), (powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0)));
                 turretTimer = Variables.TURRETTIMER;
-                if (powerupsActive[(int)Variables.PowerupTypes.FireRate] > 0) { turretTimer /= 2; }
+                if (powerupsActive[(int)Variables.PowerupTypes.Firingrate] > 0) { turretTimer /= 2; }
                 bulletsFired++;
 
                 Vector3 campos = Game1.graphicsEngine.CameraPosition;
@@ -392,7 +392,7 @@ namespace GravityMatch.GameObjects
 
         public void AddExternalForce(Vector2 ForceVector)
         {
-            if (powerupsActive[(int)Variables.PowerupTypes.AntiGravity] <= 0) { force += ForceVector; }
+            if (powerupsActive[(int)Variables.PowerupTypes.Stabilizer] <= 0) { force += ForceVector; }
         }
 
         public void AddPowerup(Variables.PowerupTypes type)
@@ -446,11 +446,11 @@ namespace GravityMatch.GameObjects
         {
             if (right)
             {
-                world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z - 0.1f), (float)Math.Sin(rotation.Z - 0.1f)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
+                world.bullets.Add(new Bullet(new Vector2(position.X + 5f * (float)Math.Sin(rotation.Z), position.Y - 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z - 0.1f), (float)Math.Sin(rotation.Z - 0.1f)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
             }
             else
             {
-                world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z + 0.1f), (float)Math.Sin(rotation.Z + 0.1f)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.Explosion] > 0, powerupsActive[(int)Variables.PowerupTypes.Suckling] > 0));
+                world.bullets.Add(new Bullet(new Vector2(position.X - 5f * (float)Math.Sin(rotation.Z), position.Y + 5f * (float)Math.Cos(rotation.Z)), Variables.EMGUN_BULLETSPEED * new Vector2((float)Math.Cos(rotation.Z + 0.1f), (float)Math.Sin(rotation.Z + 0.1f)), playerIndex, damageType, world, powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0, powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0));
             }
             bulletsFired++;
         }

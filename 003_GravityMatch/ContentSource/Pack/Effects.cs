@@ -1,0 +1,9 @@
+namespace GravityMatch.ContentPack
+{
+    static class Effects
+    {
+        public static void Write(string root)
+        {
+        }
+    }
+}

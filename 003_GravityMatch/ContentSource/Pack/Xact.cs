@@ -1,0 +1,9 @@
+namespace GravityMatch.ContentPack
+{
+    static class Xact
+    {
+        public static void Write(string root)
+        {
+        }
+    }
+}
