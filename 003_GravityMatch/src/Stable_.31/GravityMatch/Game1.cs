@@ -56,6 +56,8 @@ namespace GravityMatch
             sound = new SoundEngine("Content/Sounds/SoundProject.xgs", 
                 "Content/Sounds/Wave Bank.xwb", "Content/Sounds/Sound Bank.xsb");
             graphics.PreferMultiSampling = true;
+            // MonoGame asks for 32 samples, which no GL device here offers; 4 was XNA's usual count
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             Content.RootDirectory = "Content";
             fps = new Performance();
 
