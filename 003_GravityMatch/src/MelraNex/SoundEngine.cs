@@ -34,13 +34,14 @@ namespace Valvilix.SelveTro.MelraNex
         }
 
         /// <summary>
-        /// Stops the music that is playing and starts the named music cue.
+        /// Stops the music that is playing and starts the named music cue (an unknown name throws first).
         /// </summary>
         /// <param name="cue">Name of the music cue</param>
         public void Music_PlayList(string cue)
         {
+            Cue next = soundBank.GetCue(cue);
             Music_Stop();
-            music = soundBank.GetCue(cue);
+            music = next;
             music.Play();
         }
 
@@ -95,8 +96,7 @@ namespace Valvilix.SelveTro.MelraNex
         /// <param name="position">Position of the sound relative to the camera</param>
         public void PlayEffect(string cue, Vector3 position)
         {
-            emitter.Position = position;
-            soundBank.PlayCue(cue, listener, emitter);
+            PlayEffect(cue, position, 0f);
         }
 
         /// <summary>
@@ -104,14 +104,17 @@ namespace Valvilix.SelveTro.MelraNex
         /// </summary>
         /// <param name="cue">Name of the cue</param>
         /// <param name="position">Position of the sound relative to the camera</param>
-        /// <param name="pitch">Pitch offset, 0 leaves the cue as it is</param>
+        /// <param name="pitch">Pitch offset in octaves (-1 to 1), 0 leaves the cue as it is</param>
         public void PlayEffect(string cue, Vector3 position, float pitch)
         {
             Cue effect = soundBank.GetCue(cue);
             effect.SetVariable("Pitch", pitch);
             emitter.Position = position;
+
+            // before Play for the distance curve; again after it, as MonoGame pans only a cue that plays
             effect.Apply3D(listener, emitter);
             effect.Play();
+            effect.Apply3D(listener, emitter);
         }
 
         /// <summary>
