@@ -74,7 +74,7 @@ namespace GravityMatch.Graphics
 
             particleVertDec = new VertexDeclaration(ParticleVertex.VertexElements);
             particleVertexBuffer = new DynamicVertexBuffer(graphicsDevice, particleVertDec, 4 * nMaxParticles, BufferUsage.WriteOnly);
-            particleIndexBuffer = new IndexBuffer(graphicsDevice, typeof(int), 6 * nMaxParticles, BufferUsage.WriteOnly);
+            particleIndexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.ThirtyTwoBits, 6 * nMaxParticles, BufferUsage.WriteOnly);
 
             particleVertices = new ParticleVertex[nMaxParticles * 4];
             particleVertexIndex = new int[nMaxParticles * 6];
