@@ -34,7 +34,7 @@ namespace Valvilix.SelveTro.DordaZo
                 throw new NullReferenceException("LoadContent has to be called!");
             }
 
-            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, null, null, null, bloom);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, bloom);
 
 
             bloom.CurrentTechnique = bloom.Techniques["Threshold"];
