@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using GravityMatch.PadLauncher;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -10,6 +14,51 @@ using Xunit;
 
 namespace GravityMatch.Tests
 {
+    /// <summary>
+    /// Runs test bodies on one long-lived thread: MonoGame binds its GL context, and its UI-thread checks, to the
+    /// first thread that uses it, while xunit moves from thread to thread between test classes.
+    /// </summary>
+    internal static class GraphicsThread
+    {
+        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static GraphicsThread()
+        {
+            new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Runs the body on the graphics thread, waits for it and rethrows its failure.</summary>
+        public static void Run(Action body)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try
+                    {
+                        body();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = ExceptionDispatchInfo.Capture(e);
+                    }
+                    // a disposed Game closes OpenAL but leaves MonoGame's sound marked as started: let the next one start it
+                    typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+                    done.Set();
+                });
+                done.Wait();
+            }
+            failure?.Throw();
+        }
+    }
+
     /// <summary>
     /// One Game1, as Program starts it, with virtual pads, stepped frame by frame with chosen times.
     /// </summary>
@@ -24,6 +73,20 @@ namespace GravityMatch.Tests
         }
 
         public VirtualPads Pads { get; private set; }
+
+        /// <summary>
+        /// Runs a test body with a new game and its pads, on the graphics thread.
+        /// </summary>
+        public static void Run(int pads, Action<GameDriver> body)
+        {
+            GraphicsThread.Run(() =>
+            {
+                using (GameDriver game = new GameDriver(pads))
+                {
+                    body(game);
+                }
+            });
+        }
 
         /// <summary>
         /// Runs frames of the given length: SDL's events (pads plugged, keys), Update, and Draw when asked.
