@@ -1464,10 +1464,10 @@ namespace GravityMatch {
 					if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repeller] != 0 || players[i].powerupsActive[(int)Variables.PowerupTypes.Attractor] != 0) {
 						int strength = 0;
 						if (players[i].powerupsActive[(int)Variables.PowerupTypes.Repeller] != 0) {
-							strength += Variables.ATTRACTREPELFORCE;
+							strength -= Variables.ATTRACTREPELFORCE;
 						}
 						if (players[i].powerupsActive[(int)Variables.PowerupTypes.Attractor] != 0) {
-							strength -= Variables.ATTRACTREPELFORCE;
+							strength += Variables.ATTRACTREPELFORCE;
 						}
 						dx = players[i].position.X - Point.X;
 						dy = players[i].position.Y - Point.Y;

@@ -500,6 +500,21 @@ namespace GravityMatch.Tests
             });
         }
 
+        [Fact]
+        public void AttractorPullsOthersInAndRepellerPushesThemAway()
+        {
+            GameDriver.Run(1, game =>
+            {
+                GameWorld world = NewWorld(G.Deathmatch);
+                Ship ship = Spawn(world, 0, 250, 250, P.Attractor);
+                Assert.Equal(-60000f * 10 / (100 * 100), Force(world, 350, 250).X, 3);
+                Assert.Equal(Vector2.Zero, Force(world, 250, 250));
+
+                Spawn(world, 0, 250, 250, P.Repeller);
+                Assert.Equal(60000f * 10 / (100 * 100), Force(world, 350, 250).X, 3);
+            });
+        }
+
         // ---- asteroids ----
 
         [Fact]
