@@ -152,7 +152,7 @@ namespace GravityMatch {
 
 						asteroids[j].SetAsteroid(SpawnPos, Vector2.Zero, RotationVector, Scale);
 
-						bool done = false;
+						bool done = (j == 0);
 						for (int p = 0; p < j; p++) {
 							if (((asteroids[p].position - asteroids[j].position).Length() < (asteroids[j].scale + asteroids[p].scale))) {
 								break;

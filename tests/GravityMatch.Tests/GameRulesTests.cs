@@ -566,6 +566,24 @@ namespace GravityMatch.Tests
             });
         }
 
+        [Fact]
+        public void TheAsteroidBeltOrbitsItsWell()
+        {
+            GameDriver.Run(1, game =>
+            {
+                GameWorld world = NewWorld(G.Deathmatch, belt: true);
+                Vector3 well = GameDriver.Field<List<GravityWell>>(world, "gravityWells").Single().position;
+                Asteroid[] rocks = GameDriver.Field<Asteroid[]>(world, "asteroids").Where(a => a.alive).ToArray();
+                Assert.Equal(75, rocks.Length);
+                Assert.All(rocks, a =>
+                {
+                    Vector3 radius = a.position - well;
+                    Assert.True(a.velocity.Length() > 0);
+                    Assert.Equal(0f, Vector3.Dot(Vector3.Normalize(a.velocity), Vector3.Normalize(radius)), 3);
+                });
+            });
+        }
+
         // ---- the end of a match ----
 
         private static bool Over(GameWorld world, int[] order)
