@@ -1524,16 +1524,16 @@ namespace GravityMatch {
 							if (dif.Length() > Variables.GAMEPLAY_SPAWNPOINTS_MAXFORCE) {
 								success = false;
 							}
+						}
+					}
 
-							if (success) {
-								return newPos;
-							} else {
-								if (yPos > setting_sizeY - 10) {
-									yPos = 10;
-								} else {
-									yPos += 10;
-								}
-							}
+					if (success) {
+						return newPos;
+					} else {
+						if (yPos > setting_sizeY - 10) {
+							yPos = 10;
+						} else {
+							yPos += 10;
 						}
 					}
 				}

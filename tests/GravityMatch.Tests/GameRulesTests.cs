@@ -584,6 +584,37 @@ namespace GravityMatch.Tests
             });
         }
 
+        // ---- spawn points ----
+
+        [Fact]
+        public void SpawnPointsAreInsideTheArenaAwayFromPlayersAndAsteroids()
+        {
+            GameDriver.Run(1, game =>
+            {
+                // big asteroids every 60 units leave only a band along the top free
+                GameWorld world = NewWorld(G.Deathmatch, size: 300);
+                int n = 0;
+                for (int x = 0; x <= 300; x += 60)
+                {
+                    for (int y = 20; y <= 200; y += 60)
+                    {
+                        Rock(world, n++, x, y, 25);
+                    }
+                }
+                Ship other = Spawn(world, 1, 150, 270);
+                Asteroid[] rocks = GameDriver.Field<Asteroid[]>(world, "asteroids").Where(a => a.alive).ToArray();
+
+                for (int i = 0; i < 20; i++)
+                {
+                    Vector3 p = world.RandomSpawnPoint();
+                    Assert.InRange(p.X, 0, 300);
+                    Assert.InRange(p.Y, 0, 300);
+                    Assert.True((p - other.position).Length() >= Variables.GAMEPLAY_SPAWN_MINDISTANCE);
+                    Assert.All(rocks, a => Assert.True((p - a.position).Length() >= a.collitionRadii * 2 + Variables.SHIP_COLLITIONRADII, "spawned at " + p));
+                }
+            });
+        }
+
         // ---- the end of a match ----
 
         private static bool Over(GameWorld world, int[] order)
