@@ -190,7 +190,7 @@ namespace GravityMatch {
 
 			if (ready) {
 				
-				if (setting_gameType == Variables.GameTypes.Tutorial) {
+				if (setting_gameType == Variables.GameTypes.ShowOff) {
 					slowmoTimer = 1;
 				}
 
@@ -221,7 +221,7 @@ namespace GravityMatch {
 					UpdateGravitywells(ref Milliseconds);
 					UpdateAsteroids(ref Milliseconds);
 					UpdateDispose();
-					if (setting_gameType != Variables.GameTypes.Tutorial) {
+					if (setting_gameType != Variables.GameTypes.ShowOff) {
 						UpdatePowerups(ref Milliseconds);
 						UpdatePlayers(ref Milliseconds);
 						UpdateBullets(ref Milliseconds);

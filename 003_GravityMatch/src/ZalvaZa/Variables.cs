@@ -150,8 +150,7 @@ namespace GravityMatch
             ShowOff,
             Deathmatch,
             LastManStanding,
-            Survival,
-            Tutorial
+            Survival
         }
 
         #endregion
