@@ -49,6 +49,7 @@ namespace GravityMatch.PadLauncher
         {
             frame++;
             // presses last two frames, so that the game sees the button go down and up
+            bool released = pressed.Count > 0 && frame % 2 == 0;
             if (frame % 2 == 0)
             {
                 foreach (KeyValuePair<int, Buttons> press in pressed)
@@ -57,8 +58,9 @@ namespace GravityMatch.PadLauncher
                 }
                 pressed.Clear();
             }
+            // one line a frame, none while a press is down or just let go: a slow frame must not merge lines
             string line;
-            while (lines.TryDequeue(out line))
+            if (pressed.Count == 0 && !released && lines.TryDequeue(out line))
             {
                 try
                 {
