@@ -735,6 +735,7 @@ namespace GravityMatch
                     break;
                 case GameState.Game:
                     graphicsEngine.Particles_ClearParticles();
+                    textManager = new TextManager();
                     sound.Music_PlayList("battle_theme");
                     this.state = GameState.Game;
                     break;
