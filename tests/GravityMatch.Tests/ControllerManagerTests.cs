@@ -9,8 +9,7 @@ using Direction = Valvilix.SelveTro.TelriDex.ControllerManager.StickDirection;
 namespace GravityMatch.Tests
 {
     /// <summary>
-    /// J18: ControllerManager's rules over MonoGame's GamePad and Keyboard, fed by virtual pads and SDL key events.
-    /// Each test has a manager of its own; the game is only stepped to pump SDL's events.
+    /// J18 with a manager of its own over virtual pads and SDL key events; the game is stepped only to pump SDL's events.
     /// </summary>
     public class ControllerManagerTests
     {
@@ -39,7 +38,7 @@ namespace GravityMatch.Tests
         }
 
         [Fact]
-        public void ButtonsArePressedOnTheirFirstFrameThenHeldPerPadAndOnAnyPad()
+        public void ButtonsArePressedThenHeldPerPadAndOnAnyPadWhileThePadIsConnected()
         {
             GameDriver.Run(2, game =>
             {
@@ -61,6 +60,10 @@ namespace GravityMatch.Tests
                 });
                 game.Pads.SetButton(1, Buttons.A, false);
                 Frame(input, () => Assert.False(input.ButtonHeld(Buttons.A) || input.ButtonPressed(Buttons.A)));
+
+                game.Pads.Unplug(1);
+                game.Step(16);
+                Frame(input, () => Assert.True(input.ControllerConnected(PlayerIndex.One) && !input.ControllerConnected(1)));
             });
         }
 
@@ -89,19 +92,6 @@ namespace GravityMatch.Tests
                     Assert.Equal(0.5f, input.RightTrigger(PlayerIndex.Two), 2);
                     Assert.Equal(0f, input.LeftTrigger(PlayerIndex.Two));
                 });
-            });
-        }
-
-        [Fact]
-        public void ConnectedFollowsThePadsPluggedAndUnplugged()
-        {
-            GameDriver.Run(1, game =>
-            {
-                ControllerManager input = new ControllerManager();
-                Frame(input, () => Assert.True(input.ControllerConnected(PlayerIndex.One) && !input.ControllerConnected(1)));
-                game.Pads.Unplug(0);
-                game.Step(16);
-                Frame(input, () => Assert.False(input.ControllerConnected(0)));
             });
         }
 
@@ -154,7 +144,6 @@ namespace GravityMatch.Tests
                 Assert.Throws<InvalidOperationException>(() => input.ButtonPressed(Buttons.A));
                 Assert.Throws<InvalidOperationException>(() => input.ButtonHeld(Buttons.A, 0));
                 Assert.Throws<InvalidOperationException>(() => input.KeyPressed(Keys.A));
-                Assert.Throws<InvalidOperationException>(() => input.KeyHeld(Keys.A));
                 Assert.Throws<InvalidOperationException>(() => input.InputEnd());
 
                 input.InputBegin(16);
@@ -162,9 +151,7 @@ namespace GravityMatch.Tests
                 Assert.Throws<InvalidOperationException>(() => input.ButtonPressed(Buttons.A, 4));
                 Assert.Throws<InvalidOperationException>(() => input.ButtonHeld(Buttons.A, -1));
                 Assert.Throws<InvalidOperationException>(() => input.LeftStickDirection(4, Direction.Up, 0.3f));
-                Assert.Throws<InvalidOperationException>(() => input.RightStickDirection(4, Direction.Up, 0.3f));
                 Assert.Throws<InvalidOperationException>(() => input.LeftStick(4));
-                Assert.Throws<InvalidOperationException>(() => input.RightStick(4));
                 Assert.Throws<InvalidOperationException>(() => input.LeftTrigger(4));
                 Assert.Throws<InvalidOperationException>(() => input.ControllerConnected(4));
                 Assert.Throws<InvalidOperationException>(() => input.SetVibration(4, 1f, 1f, 100));

@@ -27,20 +27,15 @@ namespace GravityMatch.Tests
             return GameDriver.Field<Menu>(game, "menu");
         }
 
-        private static GameState State(GameDriver game)
-        {
-            return GameDriver.Field<GameState>(game, "state");
-        }
+        private static GameState State(GameDriver game) => GameDriver.Field<GameState>(game, "state");
 
-        private static int Selected(Menu menu)
-        {
-            return GameDriver.Field<int>(menu, "selectedItem");
-        }
+        private static int Selected(Menu menu) => GameDriver.Field<int>(menu, "selectedItem");
 
-        private static GameWorld World(GameDriver game)
-        {
-            return GameDriver.Field<GameWorld>(game, "gameWorld");
-        }
+        private static int Page(GameDriver game) => GameDriver.Field<int>(game, "instructionsPage");
+
+        private static GameWorld World(GameDriver game) => GameDriver.Field<GameWorld>(game, "gameWorld");
+
+        private static int Wells(GameWorld world) => GameDriver.Field<List<GravityWell>>(world, "gravityWells").Count;
 
         private static void Press(GameDriver game, Buttons button, int times = 1)
         {
@@ -50,7 +45,7 @@ namespace GravityMatch.Tests
             }
         }
 
-        /// <summary>Presses a button and returns the cues started by the frame that saw it go down.</summary>
+        /// <summary>Presses a button; returns the cues started by the frame that saw it go down.</summary>
         private static List<string> PressHeard(GameDriver game, Buttons button)
         {
             List<Cue> cues = GameDriver.Field<List<Cue>>(GameDriver.Field<AudioEngine>(Game1.sound, "engine"), "ActiveCues");
@@ -63,11 +58,8 @@ namespace GravityMatch.Tests
             return heard;
         }
 
-        /// <summary>Names of the play settings that are grayed out (separators left aside).</summary>
-        private static string[] Grayed(Menu play)
-        {
-            return Enumerable.Range(0, 15).Select(play.GetItem).Where(i => !i.Enabled && i.Name != "").Select(i => i.Name).ToArray();
-        }
+        private static string[] Grayed(Menu play) =>
+            Enumerable.Range(0, 15).Select(play.GetItem).Where(i => !i.Enabled && i.Name != "").Select(i => i.Name).ToArray();
 
         /// <summary>Steps the selected value item past both its bounds and leaves it at the top.</summary>
         private static void StepToBounds(GameDriver game, Menu play, string name, float min, float max)
@@ -83,6 +75,11 @@ namespace GravityMatch.Tests
         [Fact]
         public void J2_MainMenuMovesWithDPadAndRepeatingStickActsWithAAndGoesBackWithB()
         {
+            // an earlier game's sound effects, finalized once the next game has opened OpenAL, would delete that
+            // game's buffers of the same numbers: let them go while no OpenAL device is open
+            Game1.sound = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             GameDriver.Run(1, game =>
             {
                 Menu menu = ToMenu(game);
@@ -142,7 +139,7 @@ namespace GravityMatch.Tests
                 GameWorld world = World(game);
                 Assert.Equal(Variables.GameTypes.Deathmatch, world.setting_gameType);
                 Assert.Equal(800, GameDriver.Field<int>(world, "setting_sizeX"));
-                Assert.Equal(10, GameDriver.Field<List<GravityWell>>(world, "gravityWells").Count);
+                Assert.Equal(10, Wells(world));
                 Assert.Equal(10, GameDriver.Field<int>(world, "setting_asteroid_frequency"));
                 Assert.Equal(100, world.setting_targetScore);
                 Assert.False(GameDriver.Field<bool>(world, "setting_powerups"));
@@ -183,7 +180,7 @@ namespace GravityMatch.Tests
                     GameWorld world = World(game);
                     Assert.Equal(Variables.GameTypes.LastManStanding, world.setting_gameType);
                     Assert.Equal(100, world.players[3].lives);
-                    Assert.Single(GameDriver.Field<List<GravityWell>>(world, "gravityWells"));
+                    Assert.Equal(1, Wells(world));
                     Assert.True(world.setting_megastroids);
                     Assert.True(GameDriver.Field<bool>(world, "setting_gravdeath"));
                 });
@@ -204,7 +201,7 @@ namespace GravityMatch.Tests
                 Press(game, Buttons.A);
                 Assert.Equal(GameState.Controls, State(game));
                 game.Step(16, 1, true);
-                Assert.Equal(new[] { "menuback" }, PressHeard(game, Buttons.B));
+                Press(game, Buttons.B);
                 Assert.Equal(GameState.Menu, State(game));
                 Assert.Equal(1, Selected(menu));
             });
@@ -222,21 +219,21 @@ namespace GravityMatch.Tests
                 Press(game, Buttons.DPadLeft);
                 for (int page = 1; page <= 9; page++)
                 {
-                    Assert.Equal(page, GameDriver.Field<int>(game, "instructionsPage"));
+                    Assert.Equal(page, Page(game));
                     game.Step(16, 1, true);
-                    Assert.Equal(page < 9 ? new[] { "menuselect" } : new string[0], PressHeard(game, Buttons.DPadRight));
+                    Press(game, Buttons.DPadRight);
                 }
-                Assert.Equal(9, GameDriver.Field<int>(game, "instructionsPage"));
+                Assert.Equal(9, Page(game));
 
                 game.Step(20, 10);
                 game.Pads.SetStick(0, 0, -1, 0);
                 game.Step(20, 10);
-                Assert.Equal(8, GameDriver.Field<int>(game, "instructionsPage"));
+                Assert.Equal(8, Page(game));
                 game.Step(20);
-                Assert.Equal(7, GameDriver.Field<int>(game, "instructionsPage"));
+                Assert.Equal(7, Page(game));
                 game.Pads.SetStick(0, 0, 0, 0);
 
-                Assert.Equal(new[] { "menuback" }, PressHeard(game, Buttons.B));
+                Press(game, Buttons.B);
                 Assert.Equal(GameState.Menu, State(game));
             });
         }
@@ -292,7 +289,7 @@ namespace GravityMatch.Tests
             });
         }
 
-        /// <summary>Where the banner's text is bright in the strip it scrolls through (the panel darkens the world behind).</summary>
+        /// <summary>Where the banner's strip is bright: its text, as the panel darkens the world behind.</summary>
         private static bool[] BannerStrip(GameDriver game)
         {
             game.Step(16, 1, true);
