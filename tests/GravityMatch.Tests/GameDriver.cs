@@ -49,7 +49,11 @@ namespace GravityMatch.Tests
                     {
                         failure = ExceptionDispatchInfo.Capture(e);
                     }
-                    // a disposed Game closes OpenAL but leaves MonoGame's sound marked as started: let the next one start it
+                    // a disposed Game closes OpenAL but leaves MonoGame's sound marked as started: let the next one start it,
+                    // once its sound effects are finalized (later, they would delete the next device's buffers of their numbers)
+                    Game1.sound = null;
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
                     typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
                     done.Set();
                 });

@@ -75,11 +75,6 @@ namespace GravityMatch.Tests
         [Fact]
         public void J2_MainMenuMovesWithDPadAndRepeatingStickActsWithAAndGoesBackWithB()
         {
-            // an earlier game's sound effects, finalized once the next game has opened OpenAL, would delete that
-            // game's buffers of the same numbers: let them go while no OpenAL device is open
-            Game1.sound = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             GameDriver.Run(1, game =>
             {
                 Menu menu = ToMenu(game);
