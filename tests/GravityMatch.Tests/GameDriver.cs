@@ -79,6 +79,19 @@ namespace GravityMatch.Tests
         public VirtualPads Pads { get; private set; }
 
         /// <summary>
+        /// The game's state and its world.
+        /// </summary>
+        public GameState State
+        {
+            get { return Field<GameState>(this, "state"); }
+        }
+
+        internal GameWorld World
+        {
+            get { return Field<GameWorld>(this, "gameWorld"); }
+        }
+
+        /// <summary>
         /// Runs a test body with a new game and its pads, on the graphics thread.
         /// </summary>
         public static void Run(int pads, Action<GameDriver> body)

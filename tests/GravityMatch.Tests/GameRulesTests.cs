@@ -5,7 +5,6 @@ using System.Reflection;
 using GravityMatch.GameObjects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.GamerServices;
 using Valvilix.SelveTro.TalraVex;
 using Xunit;
 using P = GravityMatch.Variables.PowerupTypes;
@@ -661,27 +660,6 @@ namespace GravityMatch.Tests
                 Assert.False(Over(survival, null));
                 survival.players[1].gameover = true;
                 Assert.True(Over(survival, new[] { 1, 0 }));
-            });
-        }
-
-        [Fact]
-        public void RandomPowerupGivesFiveKindsInTheTrialAndAllSixteenWhenBought()
-        {
-            GameDriver.Run(1, game =>
-            {
-                GameWorld world = NewWorld(G.Deathmatch);
-                HashSet<P> trial = new HashSet<P>(Enumerable.Range(0, 1000).Select(i => world.RandomPowerup()));
-                Assert.Equal(new[] { P.Multishot, P.DamageI, P.DamageII, P.Shielding, P.Attractor }.OrderBy(p => p), trial.OrderBy(p => p));
-                try
-                {
-                    Guide.SetBought(true);
-                    HashSet<P> full = new HashSet<P>(Enumerable.Range(0, 1000).Select(i => world.RandomPowerup()));
-                    Assert.Equal(Variables.POWERUP_NPOWERUPS, full.Count);
-                }
-                finally
-                {
-                    Guide.SetBought(false);
-                }
             });
         }
     }

@@ -17,16 +17,6 @@ namespace GravityMatch.Tests
     /// </summary>
     public class MatchTests
     {
-        private static GameWorld World(GameDriver game)
-        {
-            return GameDriver.Field<GameWorld>(game, "gameWorld");
-        }
-
-        private static GameState State(GameDriver game)
-        {
-            return GameDriver.Field<GameState>(game, "state");
-        }
-
         private static Menu PlayMenu(GameDriver game)
         {
             return (Menu)GameDriver.Field<Menu>(game, "menu").GetItem("playMenu");
@@ -45,9 +35,9 @@ namespace GravityMatch.Tests
             game.Press(0, Buttons.DPadUp);
             Assert.Equal("start", PlayMenu(game).Action());
             game.Press(0, Buttons.A);
-            Assert.Equal(GameState.Game, State(game));
+            Assert.Equal(GameState.Game, game.State);
             game.Press(1, Buttons.A);
-            GameWorld world = World(game);
+            GameWorld world = game.World;
             Assert.True(world.players[0].alive && world.players[1].alive);
             return world;
         }
@@ -138,7 +128,7 @@ namespace GravityMatch.Tests
                 Assert.Equal("2", world.players[1].stats_deaths);
 
                 game.Press(0, Buttons.B);
-                Assert.Equal(GameState.Menu, State(game));
+                Assert.Equal(GameState.Menu, game.State);
                 Assert.Equal("menu_theme", GameDriver.Field<Cue>(Game1.sound, "music").Name);
             });
         }
@@ -283,8 +273,8 @@ namespace GravityMatch.Tests
 
                 game.Press(1, Buttons.Start);
                 game.Press(1, Buttons.B);
-                Assert.Equal(GameState.Menu, State(game));
-                Assert.Equal(Variables.GameTypes.ShowOff, World(game).setting_gameType);
+                Assert.Equal(GameState.Menu, game.State);
+                Assert.Equal(Variables.GameTypes.ShowOff, game.World.setting_gameType);
             });
         }
 
@@ -337,7 +327,7 @@ namespace GravityMatch.Tests
             {
                 game.Press(0, Buttons.A);
                 game.Press(0, Buttons.A);
-                GameWorld world = World(game);
+                GameWorld world = game.World;
                 Assert.Equal(Variables.GameTypes.ShowOff, world.setting_gameType);
 
                 game.Press(1, Buttons.A);
@@ -346,7 +336,7 @@ namespace GravityMatch.Tests
                 game.Step(16, 1, true);
                 Assert.False(world.players[1].joined);
                 Assert.True(world.IsReady);
-                Assert.Same(world, World(game));
+                Assert.Same(world, game.World);
             });
         }
     }

@@ -27,13 +27,9 @@ namespace GravityMatch.Tests
             return GameDriver.Field<Menu>(game, "menu");
         }
 
-        private static GameState State(GameDriver game) => GameDriver.Field<GameState>(game, "state");
-
         private static int Selected(Menu menu) => GameDriver.Field<int>(menu, "selectedItem");
 
         private static int Page(GameDriver game) => GameDriver.Field<int>(game, "instructionsPage");
-
-        private static GameWorld World(GameDriver game) => GameDriver.Field<GameWorld>(game, "gameWorld");
 
         private static int Wells(GameWorld world) => GameDriver.Field<List<GravityWell>>(world, "gravityWells").Count;
 
@@ -101,7 +97,7 @@ namespace GravityMatch.Tests
                 Assert.Same(menu.GetItem("playMenu"), GameDriver.Field<Menu>(menu, "activeChild"));
                 Assert.Equal(new[] { "menuback" }, PressHeard(game, Buttons.B));
                 Assert.Same(menu, GameDriver.Field<Menu>(menu, "activeChild"));
-                Assert.Equal(GameState.Menu, State(game));
+                Assert.Equal(GameState.Menu, game.State);
             });
         }
 
@@ -130,8 +126,8 @@ namespace GravityMatch.Tests
                 Press(game, Buttons.DPadDown);
                 Press(game, Buttons.A);
 
-                Assert.Equal(GameState.Game, State(game));
-                GameWorld world = World(game);
+                Assert.Equal(GameState.Game, game.State);
+                GameWorld world = game.World;
                 Assert.Equal(Variables.GameTypes.Deathmatch, world.setting_gameType);
                 Assert.Equal(800, GameDriver.Field<int>(world, "setting_sizeX"));
                 Assert.Equal(10, Wells(world));
@@ -172,7 +168,7 @@ namespace GravityMatch.Tests
                     Press(game, Buttons.DPadDown);
                     Press(game, Buttons.A);
 
-                    GameWorld world = World(game);
+                    GameWorld world = game.World;
                     Assert.Equal(Variables.GameTypes.LastManStanding, world.setting_gameType);
                     Assert.Equal(100, world.players[3].lives);
                     Assert.Equal(1, Wells(world));
@@ -194,10 +190,10 @@ namespace GravityMatch.Tests
                 Menu menu = ToMenu(game);
                 Press(game, Buttons.DPadDown);
                 Press(game, Buttons.A);
-                Assert.Equal(GameState.Controls, State(game));
+                Assert.Equal(GameState.Controls, game.State);
                 game.Step(16, 1, true);
                 Press(game, Buttons.B);
-                Assert.Equal(GameState.Menu, State(game));
+                Assert.Equal(GameState.Menu, game.State);
                 Assert.Equal(1, Selected(menu));
             });
         }
@@ -210,7 +206,7 @@ namespace GravityMatch.Tests
                 ToMenu(game);
                 Press(game, Buttons.DPadDown, 2);
                 Press(game, Buttons.A);
-                Assert.Equal(GameState.Instructions, State(game));
+                Assert.Equal(GameState.Instructions, game.State);
                 Press(game, Buttons.DPadLeft);
                 for (int page = 1; page <= 9; page++)
                 {
@@ -229,7 +225,7 @@ namespace GravityMatch.Tests
                 game.Pads.SetStick(0, 0, 0, 0);
 
                 Press(game, Buttons.B);
-                Assert.Equal(GameState.Menu, State(game));
+                Assert.Equal(GameState.Menu, game.State);
             });
         }
 
@@ -241,10 +237,10 @@ namespace GravityMatch.Tests
                 ToMenu(game);
                 Press(game, Buttons.DPadDown, 3);
                 Press(game, Buttons.A);
-                Assert.Equal(GameState.Credits, State(game));
+                Assert.Equal(GameState.Credits, game.State);
                 game.Step(16, 1, true);
                 Press(game, Buttons.B);
-                Assert.Equal(GameState.Menu, State(game));
+                Assert.Equal(GameState.Menu, game.State);
             });
         }
 
@@ -272,7 +268,7 @@ namespace GravityMatch.Tests
                 Press(game, Buttons.DPadUp);
                 Press(game, Buttons.A);
                 game.Step(16, 1, true);
-                Ship ship = World(game).players[0];
+                Ship ship = game.World.players[0];
                 Assert.True(ship.joined);
                 Assert.Equal("Alex", ship.gamertag);
                 Assert.NotNull(ship.gamerpic);
@@ -309,13 +305,13 @@ namespace GravityMatch.Tests
                 Assert.Contains(true, banner);
                 game.Step(100, 5);
                 Assert.NotEqual(banner, BannerStrip(game));
-                Assert.Equal(new[] { Types.Multishot, Types.DamageI, Types.DamageII, Types.Shielding, Types.Attractor }, PowerupKinds(World(game)));
+                Assert.Equal(new[] { Types.Multishot, Types.DamageI, Types.DamageII, Types.Shielding, Types.Attractor }, PowerupKinds(game.World));
 
                 Guide.SetBought(true);
                 try
                 {
                     Assert.DoesNotContain(true, BannerStrip(game));
-                    Assert.Equal(Variables.POWERUP_NPOWERUPS, PowerupKinds(World(game)).Length);
+                    Assert.Equal(Variables.POWERUP_NPOWERUPS, PowerupKinds(game.World).Length);
                 }
                 finally
                 {
