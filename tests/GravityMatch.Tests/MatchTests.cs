@@ -279,6 +279,28 @@ namespace GravityMatch.Tests
         }
 
         [Fact]
+        public void J15_ShotsAndExplosionsPlayTheirCuesPlacedRelativeToTheCamera()
+        {
+            GameDriver.Run(2, game =>
+            {
+                GameWorld world = StartMatch(game, play => { });
+                List<Cue> cues = GameDriver.Field<List<Cue>>(GameDriver.Field<AudioEngine>(Game1.sound, "engine"), "ActiveCues");
+                Place(world.players[0], 50, 150);
+
+                // A shoots once it is held: the shot's cue is placed from the camera of that frame
+                game.Pads.SetButton(0, Buttons.A, true);
+                game.Step(16);
+                float distance = (world.players[0].position - Game1.graphicsEngine.CameraPosition).Length();
+                game.Step(16);
+                game.Pads.SetButton(0, Buttons.A, false);
+                Assert.Equal(distance, cues.Last(c => c.Name == "lasermk1").GetVariable("Distance"), 1);
+
+                Crash(game, world.players[1]);
+                Assert.Contains(cues, c => c.Name == "explosion" && c.GetVariable("Distance") > 0);
+            });
+        }
+
+        [Fact]
         public void J16_ShotsThrustHitsAndDeathsRumbleTheirPadForATime()
         {
             GameDriver.Run(2, game =>
