@@ -6,6 +6,7 @@ using System.Threading;
 using GravityMatch.PadLauncher;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -133,6 +134,22 @@ namespace GravityMatch.Tests
             Step(16);
             Pads.SetButton(pad, button, false);
             Step(16);
+        }
+
+        /// <summary>
+        /// Runs a body with the marketplace stand-in set to bought, and back to the trial after it.
+        /// </summary>
+        public static void Bought(Action body)
+        {
+            Guide.SetBought(true);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                Guide.SetBought(false);
+            }
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using GravityMatch.GameObjects;
 using GravityMatch.MenuSystem;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -88,19 +87,6 @@ namespace GravityMatch.Tests
             Assert.Equal(high, rumble.Y, 2);
         }
 
-        private static void Bought(Action body)
-        {
-            Guide.SetBought(true);
-            try
-            {
-                body();
-            }
-            finally
-            {
-                Guide.SetBought(false);
-            }
-        }
-
         [Fact]
         public void J8_DeathmatchKillsScoreUpToTheLimitThenTheScoreboardAndBBackToTheMenu()
         {
@@ -136,7 +122,7 @@ namespace GravityMatch.Tests
         [Fact]
         public void J9_LastManStandingCountsLivesDownToGameOverAndEndsWithOnePlayerLeft()
         {
-            Bought(() => GameDriver.Run(2, game =>
+            GameDriver.Bought(() => GameDriver.Run(2, game =>
             {
                 GameWorld world = StartMatch(game, play => Right(play, "gamemodeOption"));
                 Assert.Equal(Variables.GameTypes.LastManStanding, world.setting_gameType);
@@ -159,7 +145,7 @@ namespace GravityMatch.Tests
         [Fact]
         public void J10_SurvivalHasNoShotsSpawnsAWellEveryFiveSecondsAndEndsWhenAllAreOut()
         {
-            Bought(() => GameDriver.Run(2, game =>
+            GameDriver.Bought(() => GameDriver.Run(2, game =>
             {
                 GameWorld world = StartMatch(game, play => Right(play, "gamemodeOption", 2));
                 List<GravityWell> wells = GameDriver.Field<List<GravityWell>>(world, "gravityWells");
@@ -218,7 +204,7 @@ namespace GravityMatch.Tests
         [Fact]
         public void J11_FullVersionBeltLargeAsteroidsAndAGravityWellWhereAShipBlewUp()
         {
-            Bought(() => GameDriver.Run(2, game =>
+            GameDriver.Bought(() => GameDriver.Run(2, game =>
             {
                 GameWorld world = StartMatch(game, play =>
                 {

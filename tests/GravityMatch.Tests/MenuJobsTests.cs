@@ -143,8 +143,7 @@ namespace GravityMatch.Tests
         [Fact]
         public void J3_FullVersionOffersTheGameModesAndTheThreeOptions()
         {
-            Guide.SetBought(true);
-            try
+            GameDriver.Bought(() =>
             {
                 GameDriver.Run(1, game =>
                 {
@@ -175,11 +174,7 @@ namespace GravityMatch.Tests
                     Assert.True(world.setting_megastroids);
                     Assert.True(GameDriver.Field<bool>(world, "setting_gravdeath"));
                 });
-            }
-            finally
-            {
-                Guide.SetBought(false);
-            }
+            });
         }
 
         [Fact]
@@ -307,16 +302,11 @@ namespace GravityMatch.Tests
                 Assert.NotEqual(banner, BannerStrip(game));
                 Assert.Equal(new[] { Types.Multishot, Types.DamageI, Types.DamageII, Types.Shielding, Types.Attractor }, PowerupKinds(game.World));
 
-                Guide.SetBought(true);
-                try
+                GameDriver.Bought(() =>
                 {
                     Assert.DoesNotContain(true, BannerStrip(game));
                     Assert.Equal(Variables.POWERUP_NPOWERUPS, PowerupKinds(game.World).Length);
-                }
-                finally
-                {
-                    Guide.SetBought(false);
-                }
+                });
             });
         }
     }
