@@ -68,9 +68,9 @@ namespace GravityMatch.Tests
             {
                 Color[] screen = Render(g, Color.Black, Color.White);
                 Assert.Equal(Color.White, screen[64 * 128 + 64]);
-                // 4 pixels out: Bloom's first taps sit 3.5 texels from the centre
-                Assert.All(new[] { 60, 68 }, x => Assert.True(screen[64 * 128 + x].R > 0, "glow along x at " + x));
-                Assert.All(new[] { 60, 68 }, y => Assert.True(screen[y * 128 + 64].R > 0, "glow along y at " + y));
+                // the taps sit 1.5, 3.5, 5.5... texels from the centre: no gaps in the glow
+                Assert.All(new[] { 60, 61, 62, 63, 65, 66, 67, 68 }, x => Assert.True(screen[64 * 128 + x].R > 0, "glow along x at " + x));
+                Assert.All(new[] { 60, 61, 62, 63, 65, 66, 67, 68 }, y => Assert.True(screen[y * 128 + 64].R > 0, "glow along y at " + y));
                 Assert.Equal(Color.Black, screen[10 * 128 + 10]);
             });
         }
@@ -100,6 +100,8 @@ namespace GravityMatch.Tests
                 Assert.Equal(1f, narrow.Sum(), 4);
                 Assert.Equal(1f, wide.Sum(), 4);
                 Assert.True(wide[0] < narrow[0] && wide[14] > narrow[14]);
+                // the second pair of taps weighs the Gaussian at 2: exp(-4 / 2) against the centre's 1
+                Assert.Equal(Math.Exp(-2), narrow[3] / narrow[0], 4);
             });
         }
 

@@ -109,14 +109,14 @@ namespace Valvilix.SelveTro.DordaZo
 
             for (int i = 1; i < sampleCount - 1; i += 2)
             {
-                float weight = ComputeGaussian(i);
+                float weight = ComputeGaussian((i + 1) / 2);
 
                 sampleWeights[i] = weight;
                 sampleWeights[i + 1] = weight;
 
                 totalWeight += weight * 2;
 
-                float sampleOffset = i * 2 + 1.5f;
+                float sampleOffset = i + 0.5f;
 
                 Vector2 delta = new Vector2(dx, dy) * sampleOffset;
 
