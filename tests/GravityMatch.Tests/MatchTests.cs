@@ -112,6 +112,8 @@ namespace GravityMatch.Tests
                 Assert.Equal(new[] { 0, 1, -1, -1 }, GameDriver.Field<int[]>(world, "scoreboard"));
                 Assert.Equal("5", world.players[0].stats_kills);
                 Assert.Equal("2", world.players[1].stats_deaths);
+                // hits out of bullets fired
+                Assert.Equal(world.players[0].hits * 100 / world.players[0].bulletsFired + "%", world.players[0].stats_hitmiss);
 
                 game.Press(0, Buttons.B);
                 Assert.Equal(GameState.Menu, game.State);

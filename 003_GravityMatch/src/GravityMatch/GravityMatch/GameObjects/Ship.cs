@@ -466,7 +466,7 @@ namespace GravityMatch.GameObjects
             stats_playtime = (timeAlive/1000/60).ToString() + ':' + (timeAlive/1000%60).ToString(); 
             stats_suicides = suicides.ToString();
             
-            if (bulletsFired - hits > 0) { stats_hitmiss = (((int)(hits*100)) / (bulletsFired-hits)).ToString() + '%'; }
+            if (bulletsFired - hits > 0) { stats_hitmiss = (((int)(hits*100)) / bulletsFired).ToString() + '%'; }
             else { stats_hitmiss = "100%"; }
         }
 
