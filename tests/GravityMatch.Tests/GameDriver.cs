@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -56,6 +57,10 @@ namespace GravityMatch.Tests
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                     typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+                    // and forget the instances its cues left playing: MonoGame counts them against its 256 sources until
+                    // their AudioEngine updates again, which a disposed game's never does (then no cue would get a wave)
+                    ((IList)typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool")
+                        .GetField("_playingInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
                     done.Set();
                 });
                 done.Wait();
