@@ -52,15 +52,16 @@ namespace GravityMatch.Tests
                         failure = ExceptionDispatchInfo.Capture(e);
                     }
                     // a disposed Game closes OpenAL but leaves MonoGame's sound marked as started: let the next one start it,
-                    // once its sound effects are finalized (later, they would delete the next device's buffers of their numbers)
+                    // once its sound effects are finalized (later, they would delete the next device's buffers of their numbers).
+                    // Its cues' instances go too: MonoGame counts them against its 256 sources until their AudioEngine updates
+                    // again, which a disposed game's never does (then no cue would get a wave); finalized later, they would
+                    // stop the next device's sources of their numbers
                     Game1.sound = null;
+                    ((IList)typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool")
+                        .GetField("_playingInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                     typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-                    // and forget the instances its cues left playing: MonoGame counts them against its 256 sources until
-                    // their AudioEngine updates again, which a disposed game's never does (then no cue would get a wave)
-                    ((IList)typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool")
-                        .GetField("_playingInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
                     done.Set();
                 });
                 done.Wait();
