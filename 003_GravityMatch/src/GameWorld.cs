@@ -543,7 +543,7 @@ namespace GravityMatch {
 								Game1.graphicsEngine.Particles_AddParticle("spawn", players[i].position, Variables.PLAYERCOLOR[i].ToVector3());
 							}
 
-							int current_second = (int)(players[i].spawntimer / 1000);
+							int current_second = players[i].spawntimer / 1000;
 
 							if (players[i].spawntimer_seconds != current_second) {
 								players[i].spawntimer_seconds = current_second;
@@ -869,10 +869,9 @@ namespace GravityMatch {
 					Game1.sound.PlayEffect("explosion", diff);
 
 					//REPEL ASTEROIDS, OTHER PLAYERS AND PROJECTILES
-					int size = 4;
 
 					//Players
-					for (int j2 = 0; j2 < 4; j2++) {
+					for (int j2 = 0; j2 < Variables.MAX_PLAYERS; j2++) {
 						if (j2 != i) {
 							float dx = players[i].position.X - players[j2].position.X;
 							float dy = players[i].position.Y - players[j2].position.Y;
@@ -916,10 +915,8 @@ namespace GravityMatch {
 						}
 					}
 
-					size = asteroids.Length;
-
 					//Asteroids
-					for (int j2 = 0; j2 < size; j2++) {
+					for (int j2 = 0; j2 < asteroids.Length; j2++) {
 						float dx = players[i].position.X - asteroids[j2].position.X;
 						float dy = players[i].position.Y - asteroids[j2].position.Y;
 
@@ -986,7 +983,7 @@ namespace GravityMatch {
 
 				if (matchOver) {
 					//SORT SCOREBOARD!
-					List<ScoreBoardSort> sort = new List<ScoreBoardSort>(4);
+					List<ScoreBoardSort> sort = new List<ScoreBoardSort>(Variables.MAX_PLAYERS);
 					for (int i = 0; i < Variables.MAX_PLAYERS; i++) {
 						if (players[i].joined == true) {
 							sort.Add(new ScoreBoardSort(i, players[i].score, players[i].deaths, players[i].timeAlive));
@@ -1349,31 +1346,25 @@ namespace GravityMatch {
 		}
 
 		void NewAsteroid() {
-			int stereoIndex = -1;
+			int freeIndex = -1;
 			int i;
 
 			//FIRST, FIND A SUTABLE SPOT FOR IT
 			for (i = 0; i < Variables.GAMEPLAY_ASTEROIDS_MAX; i++) {
 				if (!asteroids[i].alive) {
-					stereoIndex = i;
+					freeIndex = i;
 					break;
 				}
 			}
 
 			//NO SPOT WAS FOUND
-			if (stereoIndex == -1) {
+			if (freeIndex == -1) {
 				return;
 			}
 
 			Vector3 SpawnPoint = Vector3.Zero;
 			Vector2 SpawnVelocity = Vector2.Zero;
-			int v = 0;
-			float elapsedValue = 0;
-			float vecX, vecY;
-
-			v = r.Next(2);
-
-			if (v == 0) { // H
+			if (r.Next(2) == 0) { // H
 				SpawnPoint.X = -Variables.GAMEPLAY_ASTEROIDSPAWNDISTANCE + (setting_sizeX + 2 * Variables.GAMEPLAY_ASTEROIDSPAWNDISTANCE) * ((float)r.NextDouble());
 				SpawnPoint.Y = -Variables.GAMEPLAY_ASTEROIDSPAWNDISTANCE + (setting_sizeY + 2 * Variables.GAMEPLAY_ASTEROIDSPAWNDISTANCE) * (r.Next(2));
 			} else { // V
@@ -1383,24 +1374,20 @@ namespace GravityMatch {
 
 			float scale = Variables.ASTEROID_MINSCALE + (float)r.NextDouble() * (Variables.ASTEROID_MAXSCALE - Variables.ASTEROID_MINSCALE);
 
-			float tmpx = setting_sizeX * 0.5f;
-			float tmpy = setting_sizeY * 0.5f;
-			float targetAngle = MathHelper.Pi * 2.5f - (float)Math.Atan2(tmpy - (float)SpawnPoint.Y, tmpx - (float)SpawnPoint.X);
+			float centerX = setting_sizeX * 0.5f;
+			float centerY = setting_sizeY * 0.5f;
+			float targetAngle = MathHelper.Pi * 2.5f - (float)Math.Atan2(centerY - SpawnPoint.Y, centerX - SpawnPoint.X);
 
-			float xVariance = targetAngle - 0.2f + (float)r.NextDouble() * 0.4f;
+			float launchAngle = targetAngle - 0.2f + (float)r.NextDouble() * 0.4f;
 			float speed = Variables.ASTEROID_INITIALVELOCITY_MIN + (float)r.NextDouble() * (Variables.ASTEROID_INITIALVELOCITY_MAX - Variables.ASTEROID_INITIALVELOCITY_MIN);
 
-			vecX = speed * (float)Math.Sin(xVariance);
-			vecY = speed * (float)Math.Cos(xVariance);
-			SpawnVelocity.X = (float)vecX;
-			SpawnVelocity.Y = (float)vecY;
+			SpawnVelocity.X = speed * (float)Math.Sin(launchAngle);
+			SpawnVelocity.Y = speed * (float)Math.Cos(launchAngle);
 
 			Vector3 rotationVector = Vector3.Zero;
-			elapsedValue = (float)r.NextDouble();
+			rotationVector.X = -Variables.ASTEROID_ROTATION_VELOCITY_MAX + Variables.ASTEROID_ROTATION_VELOCITY_MAX * 2 * (float)r.NextDouble();
 
-			rotationVector.X = -Variables.ASTEROID_ROTATION_VELOCITY_MAX + Variables.ASTEROID_ROTATION_VELOCITY_MAX * 2 * elapsedValue;
-
-			asteroids[stereoIndex].SetAsteroid(SpawnPoint, SpawnVelocity, rotationVector, scale);
+			asteroids[freeIndex].SetAsteroid(SpawnPoint, SpawnVelocity, rotationVector, scale);
 		}
 
 		void NewGravwell() {
@@ -1509,7 +1496,7 @@ namespace GravityMatch {
 							if (asteroids[i2].alive) {
 								float dx = newPos.X - asteroids[i2].position.X;
 								float dy = newPos.Y - asteroids[i2].position.Y;
-								if (Math.Sqrt(dx * dx + dy * dy) < (asteroids[i2].collitionRadii * (float)2.0f + Variables.SHIP_COLLITIONRADII)) {
+								if (Math.Sqrt(dx * dx + dy * dy) < (asteroids[i2].collitionRadii * 2.0f + Variables.SHIP_COLLITIONRADII)) {
 									success = false;
 									break;
 								}
@@ -1518,10 +1505,10 @@ namespace GravityMatch {
 
 						if (success) {
 							//Calculate Force and center
-							Vector2 dif;
-							ForceOnPoint(ref newPos, Variables.SHIP_MASS, out dif);
+							Vector2 force;
+							ForceOnPoint(ref newPos, Variables.SHIP_MASS, out force);
 
-							if (dif.Length() > Variables.GAMEPLAY_SPAWNPOINTS_MAXFORCE) {
+							if (force.Length() > Variables.GAMEPLAY_SPAWNPOINTS_MAXFORCE) {
 								success = false;
 							}
 						}
@@ -1533,7 +1520,7 @@ namespace GravityMatch {
 						if (yPos > setting_sizeY - 10) {
 							yPos = 10;
 						} else {
-							yPos += 10;
+							yPos += GEN_STEP;
 						}
 					}
 				}
@@ -1541,7 +1528,7 @@ namespace GravityMatch {
 				if (xPos > setting_sizeX - 10) {
 					xPos = 10;
 				} else {
-					xPos += 10;
+					xPos += GEN_STEP;
 				}
 			}
 
