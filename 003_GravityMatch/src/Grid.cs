@@ -52,96 +52,96 @@ namespace GravityMatch
             //Add Vertices spaced out by Hx Wx -> Xy 
             pointLists = new VertexPositionColor[lineWidth][];
 
-            for (int LineWidth = 0; LineWidth < lineWidth; LineWidth++)
+            for (int layer = 0; layer < lineWidth; layer++)
             {
-                pointLists[LineWidth] = new VertexPositionColor[pointsWide * pointsHigh];
+                pointLists[layer] = new VertexPositionColor[pointsWide * pointsHigh];
 
-                for (int i = 0; i < pointLists[LineWidth].Length; i++)
+                for (int i = 0; i < pointLists[layer].Length; i++)
                 {
                     Vector2 position = Extrapolate_PointlistIndexToVector(i);
-                    pointLists[LineWidth][i] = new VertexPositionColor(new Vector3(position.X, position.Y, 0), Color.Green);
+                    pointLists[layer][i] = new VertexPositionColor(new Vector3(position.X, position.Y, 0), Color.Green);
                 }
             }
         }
 
         private void InitializeLineList()
         {
-            List<int> lineStration = new List<int>();
+            List<int> lineStripIndices = new List<int>();
             int yCounter; int xCounter;
 
             //Draw top
             for (xCounter = 0; xCounter < pointsWide; xCounter++)
             {
-                lineStration.Add(xCounter);
+                lineStripIndices.Add(xCounter);
             }
 
             //Draw Right
             for (yCounter = 0; yCounter < pointsHigh; yCounter++)
             {
-                lineStration.Add(yCounter * pointsWide + (pointsWide - 1));
+                lineStripIndices.Add(yCounter * pointsWide + (pointsWide - 1));
             }
 
             //Draw Bottom
             for (xCounter = 0; xCounter > -pointsWide + 1; xCounter--)
             {
-                lineStration.Add(pointsHigh * pointsWide - 2 + xCounter);
+                lineStripIndices.Add(pointsHigh * pointsWide - 2 + xCounter);
             }
 
             //Draw left
             for (yCounter = pointsHigh - 1; yCounter >= 0; yCounter--)
             {
-                lineStration.Add(yCounter * pointsWide);
+                lineStripIndices.Add(yCounter * pointsWide);
             }
 
             //Generate It
-            bool two = true;
+            bool downwards = true;
             int i, j, k;
 
             for (i = 1; i < pointsWide - 1; i++)
             {
-                if (two)
+                if (downwards)
                 {
                     for (j = 0; j < pointsHigh; j++)
                     {
-                        lineStration.Add(pointsWide * j + i);
+                        lineStripIndices.Add(pointsWide * j + i);
                     }
-                    two = false;
+                    downwards = false;
                 }
                 else
                 {
                     for (k = pointsHigh - 1; k >= 0; k--)
                     {
-                        lineStration.Add(pointsWide * k + i);
+                        lineStripIndices.Add(pointsWide * k + i);
                     }
-                    two = true;
+                    downwards = true;
                 }
             }
 
-            lineStration.Add((pointsWide * pointsHigh) - 1);
+            lineStripIndices.Add((pointsWide * pointsHigh) - 1);
 
-            bool encounter = true;
+            bool rightToLeft = true;
 
             for (int m = pointsHigh - 2; m > 0; m--)
             {
-                if (encounter)
+                if (rightToLeft)
                 {
                     for (int n = pointsWide - 1; n >= 0; n--)
                     {
-                        lineStration.Add(pointsWide * m + n);
+                        lineStripIndices.Add(pointsWide * m + n);
                     }
-                    encounter = false;
+                    rightToLeft = false;
                 }
                 else
                 {
                     for (int n = 0; n < pointsWide; n++)
                     {
-                        lineStration.Add(pointsWide * m + n);
+                        lineStripIndices.Add(pointsWide * m + n);
                     }
-                    encounter = true;
+                    rightToLeft = true;
                 }
             }
 
-            lineStrip = lineStration.ToArray();
+            lineStrip = lineStripIndices.ToArray();
         }
 
         public void Update(ref List<GravityWell> GravityWells, int ms)
