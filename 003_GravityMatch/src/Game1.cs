@@ -30,7 +30,7 @@ namespace GravityMatch
         public static Primitives primitives;
         public static SoundEngine sound;
         public static TextManager textManager;
-        public static Gamer[] profiles = new Gamer[4];
+        public static Gamer[] profiles = new Gamer[Variables.MAX_PLAYERS];
 
         GameState state;
         Menu menu;
@@ -75,7 +75,7 @@ namespace GravityMatch
         void Gamer_SignedIn(object sender, SignedInEventArgs e)
         {
             int i = (int)e.Gamer.PlayerIndex;
-            if (i < 4)
+            if (i < Variables.MAX_PLAYERS)
             {
                 profiles[i].Gamertag = e.Gamer.Gamertag;
                 GamerProfile profile = e.Gamer.GetProfile();
@@ -86,7 +86,7 @@ namespace GravityMatch
         void Gamer_SignedOut(object sender, SignedOutEventArgs e)
         {
             int i = (int)e.Gamer.PlayerIndex;
-            if (i < 4)
+            if (i < Variables.MAX_PLAYERS)
             {
                 switch (i)
                 {
@@ -239,7 +239,7 @@ namespace GravityMatch
             input.InputEnd();
             graphicsEngine.Update(gameTime.ElapsedGameTime.Milliseconds);
             sound.Update();
-            textManager.Update((int)gameTime.ElapsedGameTime.Milliseconds);
+            textManager.Update(gameTime.ElapsedGameTime.Milliseconds);
             base.Update(gameTime);
         }
 

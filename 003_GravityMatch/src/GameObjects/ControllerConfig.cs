@@ -2,6 +2,6 @@ namespace GravityMatch.GameObjects
 {
 	public static class ControllerConfig
 	{
-		public static int[] config = new int[4];
+		public static int[] config = new int[Variables.MAX_PLAYERS];
 	}
 }

@@ -152,15 +152,15 @@ namespace GravityMatch.GameObjects
 
             switch(world.setting_gameType)
             {
-                case (Variables.GameTypes.Deathmatch): int s = score; score = this.kills - this.suicides;
-                                                       if (score != s)
+                case (Variables.GameTypes.Deathmatch): int previousScore = score; score = this.kills - this.suicides;
+                                                       if (score != previousScore)
                                                        { 
-                                                           int f = score - s;
+                                                           int scoreChange = score - previousScore;
                                                            Game1.textManager.AddText
-                                                               (new ScoreEvent((f < 0 ? f.ToString():"+" + f.ToString()), 
+                                                               (new ScoreEvent((scoreChange < 0 ? scoreChange.ToString():"+" + scoreChange.ToString()), 
                                                                                Variables.PLAYERHUDPOSITION[playerIndex],
                                                                                Game1.fonts.Ocra22Bold, 
-                                                                               (f > 0 ? Color.Lime : Color.Red)));
+                                                                               (scoreChange > 0 ? Color.Lime : Color.Red)));
                                                            switch (world.setting_targetScore - score)
                                                            {
                                                                
@@ -352,7 +352,7 @@ namespace GravityMatch.GameObjects
             int target = -1;
             float targetDistance = float.MaxValue;
 
-            for (int i = 0; i < 4; i++ )
+            for (int i = 0; i < Variables.MAX_PLAYERS; i++ )
             {
                 if(world.players[i].alive && i != playerIndex)
                 {
@@ -370,9 +370,9 @@ namespace GravityMatch.GameObjects
                 float x = position.X - world.players[target].position.X;
                 float y = position.Y - world.players[target].position.Y;
                 double targetRotation = Math.Atan2(y, x) - Math.PI;
-                Vector2 velocity = new Vector2((float)(Math.Cos(targetRotation) * Variables.EMGUN_BULLETSPEED), (float)(Math.Sin(targetRotation) * Variables.EMGUN_BULLETSPEED));
+                Vector2 bulletVelocity = new Vector2((float)(Math.Cos(targetRotation) * Variables.EMGUN_BULLETSPEED), (float)(Math.Sin(targetRotation) * Variables.EMGUN_BULLETSPEED));
 
-                world.bullets.Add(new Bullet(new Vector2(position.X, position.Y), velocity, playerIndex, damageType, world, (powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0), (powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0)));
+                world.bullets.Add(new Bullet(new Vector2(position.X, position.Y), bulletVelocity, playerIndex, damageType, world, (powerupsActive[(int)Variables.PowerupTypes.PhasedShot] > 0), (powerupsActive[(int)Variables.PowerupTypes.BouncyShot] > 0)));
                 turretTimer = Variables.TURRETTIMER;
                 if (powerupsActive[(int)Variables.PowerupTypes.Firingrate] > 0) { turretTimer /= 2; }
                 bulletsFired++;
@@ -466,7 +466,7 @@ namespace GravityMatch.GameObjects
             stats_playtime = (timeAlive/1000/60).ToString() + ':' + (timeAlive/1000%60).ToString(); 
             stats_suicides = suicides.ToString();
             
-            if (bulletsFired - hits > 0) { stats_hitmiss = (((int)(hits*100)) / bulletsFired).ToString() + '%'; }
+            if (bulletsFired - hits > 0) { stats_hitmiss = ((hits*100) / bulletsFired).ToString() + '%'; }
             else { stats_hitmiss = "100%"; }
         }
 
