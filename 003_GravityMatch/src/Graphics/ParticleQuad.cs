@@ -21,9 +21,9 @@ namespace GravityMatch.Graphics
         // 0 left vertex bottom
         public static Vector3 BottomLeftVertex = new Vector3(-.5f, -.5f, 0);
         // 1 left vertex top
-        public static Vector3 BottomRightVertex = new Vector3(-.5f, .5f, 0);
+        public static Vector3 TopLeftVertex = new Vector3(-.5f, .5f, 0);
         // 2 right vertex bottom
-        public static Vector3 TopLeftVertex = new Vector3(.5f, -.5f, 0);
+        public static Vector3 BottomRightVertex = new Vector3(.5f, -.5f, 0);
         // 3 right vertex top
         public static Vector3 TopRightVertex = new Vector3(.5f, .5f, 0);
 
@@ -32,13 +32,13 @@ namespace GravityMatch.Graphics
         /// </summary>
         public static Vector2 BottomLeftTexCoord = new Vector2(0f, 1f);
         /// <summary>
-        /// Bottom right tex coord for (vertex 1)
+        /// Top left tex coord for (vertex 1)
         /// </summary>
-        public static Vector2 BottomRightTexCoord = new Vector2(0f, 0f);
+        public static Vector2 TopLeftTexCoord = new Vector2(0f, 0f);
         /// <summary>
-        /// Top left tex coord for (vertex 2)
+        /// Bottom right tex coord for (vertex 2)
         /// </summary>
-        public static Vector2 TopLeftTexCoord = new Vector2(1f, 1f);
+        public static Vector2 BottomRightTexCoord = new Vector2(1f, 1f);
         /// <summary>
         /// Top right tex coord for (vertex 3)
         /// </summary>

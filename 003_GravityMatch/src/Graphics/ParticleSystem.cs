@@ -80,15 +80,15 @@ namespace GravityMatch.Graphics
             particleVertexIndex = new int[nMaxParticles * 6];
             for (int i = 0; i < nMaxParticles; i++)
             {
-                int index1 = i * 6;
-                int multInd = i * 4;
+                int firstIndex = i * 6;
+                int firstVertex = i * 4;
 
-                particleVertexIndex[index1] = multInd;
-                particleVertexIndex[index1 + 1] = multInd + 1;
-                particleVertexIndex[index1 + 2] = multInd + 2;
-                particleVertexIndex[index1 + 3] = multInd + 1;
-                particleVertexIndex[index1 + 4] = multInd + 3;
-                particleVertexIndex[index1 + 5] = multInd + 2;
+                particleVertexIndex[firstIndex] = firstVertex;
+                particleVertexIndex[firstIndex + 1] = firstVertex + 1;
+                particleVertexIndex[firstIndex + 2] = firstVertex + 2;
+                particleVertexIndex[firstIndex + 3] = firstVertex + 1;
+                particleVertexIndex[firstIndex + 4] = firstVertex + 3;
+                particleVertexIndex[firstIndex + 5] = firstVertex + 2;
             }
             particleIndexBuffer.SetData(particleVertexIndex);
         }
@@ -107,29 +107,29 @@ namespace GravityMatch.Graphics
                 return;
 
             int VertIndex = FreeParticle * 4;
-            Vector2 v2Velocity = new Vector2(Position.X, Position.Y);
+            Vector2 origin = new Vector2(Position.X, Position.Y);
             float Created = timeAlive + TimeModifier;
             Vector3 PosTemp = new Vector3();
 
             PosTemp.X = ParticleQuad.BottomLeftVertex.X * sizeModifier.X + Position.X;
             PosTemp.Y = ParticleQuad.BottomLeftVertex.Y * sizeModifier.Y + Position.Y;
             PosTemp.Z = ParticleQuad.BottomLeftVertex.Z * sizeModifier.Z + Position.Z;
-            particleVertices[VertIndex].ReSet(ref PosTemp, ref Velocity, ref v2Velocity, ref ParticleQuad.BottomLeftTexCoord, ref Color, ref Created, ref Random);
-
-            PosTemp.X = ParticleQuad.BottomRightVertex.X * sizeModifier.X + Position.X;
-            PosTemp.Y = ParticleQuad.BottomRightVertex.Y * sizeModifier.Y + Position.Y;
-            PosTemp.Z = ParticleQuad.BottomRightVertex.Z * sizeModifier.Z + Position.Z;
-            particleVertices[VertIndex + 1].ReSet(ref PosTemp, ref Velocity, ref v2Velocity, ref ParticleQuad.BottomRightTexCoord, ref Color, ref Created, ref Random);
+            particleVertices[VertIndex].ReSet(ref PosTemp, ref Velocity, ref origin, ref ParticleQuad.BottomLeftTexCoord, ref Color, ref Created, ref Random);
 
             PosTemp.X = ParticleQuad.TopLeftVertex.X * sizeModifier.X + Position.X;
             PosTemp.Y = ParticleQuad.TopLeftVertex.Y * sizeModifier.Y + Position.Y;
             PosTemp.Z = ParticleQuad.TopLeftVertex.Z * sizeModifier.Z + Position.Z;
-            particleVertices[VertIndex + 2].ReSet(ref PosTemp, ref Velocity, ref v2Velocity, ref ParticleQuad.TopLeftTexCoord, ref Color, ref Created, ref Random);
+            particleVertices[VertIndex + 1].ReSet(ref PosTemp, ref Velocity, ref origin, ref ParticleQuad.TopLeftTexCoord, ref Color, ref Created, ref Random);
+
+            PosTemp.X = ParticleQuad.BottomRightVertex.X * sizeModifier.X + Position.X;
+            PosTemp.Y = ParticleQuad.BottomRightVertex.Y * sizeModifier.Y + Position.Y;
+            PosTemp.Z = ParticleQuad.BottomRightVertex.Z * sizeModifier.Z + Position.Z;
+            particleVertices[VertIndex + 2].ReSet(ref PosTemp, ref Velocity, ref origin, ref ParticleQuad.BottomRightTexCoord, ref Color, ref Created, ref Random);
 
             PosTemp.X = ParticleQuad.TopRightVertex.X * sizeModifier.X + Position.X;
             PosTemp.Y = ParticleQuad.TopRightVertex.Y * sizeModifier.Y + Position.Y;
             PosTemp.Z = ParticleQuad.TopRightVertex.Z * sizeModifier.Z + Position.Z;
-            particleVertices[VertIndex + 3].ReSet(ref PosTemp, ref Velocity, ref v2Velocity, ref ParticleQuad.TopRightTexCoord, ref Color, ref Created, ref Random);
+            particleVertices[VertIndex + 3].ReSet(ref PosTemp, ref Velocity, ref origin, ref ParticleQuad.TopRightTexCoord, ref Color, ref Created, ref Random);
 
             FreeParticle++;
 

@@ -30,10 +30,10 @@ namespace GravityMatch.Graphics
             // calculate the left facing vector by finding the cross product between the specified up vector and the normal
             _Left = Vector3.Cross(Normal, Up);
             // calculate the top center point from the up vector and the height
-            Vector3 _Up = Up * Height / 2 + Origin;
+            Vector3 upperCenter = Up * Height / 2 + Origin;
             // calculate the corner vectors based on up, left, width, and height
-            _UpperLeft = _Up + _Left * Width / 2;
-            _UpperRight = _Up - _Left * Width / 2;
+            _UpperLeft = upperCenter + _Left * Width / 2;
+            _UpperRight = upperCenter - _Left * Width / 2;
             _LowerLeft = _UpperLeft - Up * Height;
             _LowerRight = _UpperRight - Up * Height;
             FillVertices();

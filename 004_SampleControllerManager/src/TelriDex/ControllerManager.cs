@@ -281,8 +281,7 @@ namespace Valvilix.SelveTro.TelriDex
 
         public bool ControllerConnected(PlayerIndex PlayerIndex)
         {
-            int index = (int)PlayerIndex;
-            return gp_currentState[index].IsConnected;
+            return gp_currentState[(int)PlayerIndex].IsConnected;
         }
 
         public bool ControllerConnected(int PlayerIndex)
