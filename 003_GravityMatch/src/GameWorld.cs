@@ -678,7 +678,7 @@ namespace GravityMatch {
 							//BULLET COLLITONS
 							int bulletRad;
 							foreach (Bullet bullet in bullets) {
-								if (bullet.ownerIndex != i) {
+								if (bullet.ownerIndex != i && !bullet.dispose) {
 									if (bullet.damageType == Variables.DamageTypes.EMBulletMk2) {
 										bulletRad = 2;
 									} else if (bullet.damageType == Variables.DamageTypes.EMBulletMk3) {

@@ -136,11 +136,14 @@ namespace GravityMatch.Tests
                 GameWorld world = NewWorld(G.Deathmatch);
                 Ship victim = Spawn(world, 0, 100, 100);
                 Ship shooter = Spawn(world, 1, 300, 300);
+                Ship behind = Spawn(world, 2, 102, 100);
 
-                world.bullets.Add(new Bullet(new Vector2(100, 100), Vector2.Zero, 1, D.EMBulletMk1, world, false, false));
+                // a bullet over two ships hits the first only
+                world.bullets.Add(new Bullet(new Vector2(101, 100), Vector2.Zero, 1, D.EMBulletMk1, world, false, false));
                 Step(world, "UpdatePlayers");
                 Assert.Equal(1, victim.lastHitBy);
                 Assert.Equal(1, shooter.hits);
+                Assert.Equal(-1, behind.lastHitBy);
                 Assert.True(world.bullets[0].dispose);
 
                 Tick(victim, Variables.GAMEPLAY_LASTHIT_TIMER - 1);
