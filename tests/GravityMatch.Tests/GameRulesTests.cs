@@ -121,6 +121,17 @@ namespace GravityMatch.Tests
             return GameDriver.Field<List<Cue>>(GameDriver.Field<AudioEngine>(Game1.sound, "engine"), "ActiveCues");
         }
 
+        /// <summary>The depth speeds of the asteroid debris particles so far.</summary>
+        private static List<float> DebrisDepths()
+        {
+            object debris = GameDriver.Field<System.Collections.IList>(Game1.graphicsEngine, "particleSystems")
+                [GameDriver.Field<Dictionary<string, int>>(Game1.graphicsEngine, "particleSystemDictionary")["debree_asteroid"]];
+            Array vertices = GameDriver.Field<Array>(debris, "particleVertices");
+            FieldInfo velocity = vertices.GetType().GetElementType().GetField("velocity", All);
+            return Enumerable.Range(0, 4 * GameDriver.Field<int>(debris, "nParticles"))
+                .Select(i => ((Vector3)velocity.GetValue(vertices.GetValue(i))).Z).ToList();
+        }
+
         private static float Angle(Bullet bullet)
         {
             return (float)Math.Atan2(bullet.velocity.Y, bullet.velocity.X);
@@ -536,6 +547,9 @@ namespace GravityMatch.Tests
                     Assert.Equal(scale * 0.8f, rock.collitionRadii, 4);
                 }
                 Assert.True(rock.alive);
+                // each hit's debris flies off at a random depth speed, not always 5
+                Assert.Equal(12, DebrisDepths().Count);
+                Assert.DoesNotContain(5f, DebrisDepths());
 
                 Rock(world, 0, 250, 250, Variables.ASTEROID_KILLSCALE + 0.2f).Damage(D.EMBulletMk1);
                 Assert.False(rock.alive);

@@ -105,7 +105,7 @@ namespace GravityMatch.GameObjects
 
             float x = world.r.Next(-20, 20);
             float y = world.r.Next(-20, 20); 
-            float z = world.r.Next(5, 5);
+            float z = world.r.Next(-5, 5);
             Game1.graphicsEngine.Particles_AddParticle("debree_asteroid", position, new Vector3(x, y, z), Vector3.One, (float)world.r.NextDouble());
 
             if (scale < Variables.ASTEROID_KILLSCALE) { Kill(); }
