@@ -635,7 +635,7 @@ namespace GravityMatch
                     skipText = "Press any button to continue!";
                 }
                 spriteBatch.DrawString(fonts.Kootenay18Bold, skipText,
-                    new Vector2(640, 610) - fonts.Kootenay16Bold.MeasureString(skipText) * 0.5f,
+                    new Vector2(640, 610) - fonts.Kootenay18Bold.MeasureString(skipText) * 0.5f,
                     new Color(0.5f, 0.5f, 0.5f, (float)Math.Abs(Math.Sin(introTimer * 0.001f))));
 
             }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Valvilix.SelveTro.TalraVex;
@@ -46,6 +47,22 @@ namespace GravityMatch.Tests
 
                 game.Step(100, 53);
                 Assert.True(intro.IsStopped);
+            });
+        }
+
+        [Fact]
+        public void SkipPromptIsCentredOnTheScreen()
+        {
+            GameDriver.Run(1, game =>
+            {
+                game.Step(100, 78);
+                game.Step(50, 1, true);
+                Color[] pixels = new Color[1280 * 720];
+                game.GraphicsDevice.GetBackBufferData(pixels);
+                List<int> lit = Enumerable.Range(0, 1280)
+                    .Where(x => Enumerable.Range(595, 35).Any(y => pixels[y * 1280 + x].R > 60)).ToList();
+                // the ink of the prompt, centred to within its glyphs' side bearings
+                Assert.InRange((lit.First() + lit.Last()) / 2, 632, 648);
             });
         }
 
