@@ -78,8 +78,11 @@ namespace GravityMatch
             if (i < Variables.MAX_PLAYERS)
             {
                 profiles[i].Gamertag = e.Gamer.Gamertag;
-                GamerProfile profile = e.Gamer.GetProfile();
-                profiles[i].Gamerpic = Texture2D.FromStream(graphics.GraphicsDevice, profile.GetGamerPicture());
+                using (GamerProfile profile = e.Gamer.GetProfile())
+                using (System.IO.Stream picture = profile.GetGamerPicture())
+                {
+                    profiles[i].Gamerpic = Texture2D.FromStream(graphics.GraphicsDevice, picture);
+                }
             }
         }
 

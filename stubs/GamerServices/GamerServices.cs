@@ -131,11 +131,18 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>
     /// A gamer's profile: only the gamer picture, a plain placeholder image.
     /// </summary>
-    public class GamerProfile
+    public class GamerProfile : IDisposable
     {
         public Stream GetGamerPicture()
         {
             return typeof(GamerProfile).Assembly.GetManifestResourceStream("gamerpicture.png");
+        }
+
+        /// <summary>
+        /// The stand-in's profile holds nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
