@@ -103,6 +103,18 @@ namespace GravityMatch.Tests
         }
 
         [Fact]
+        public void RemovingTheSelectedLastItemSelectsTheFirst()
+        {
+            Menu play;
+            Menu menu = BuildMenu(out play);
+            menu.Up();
+
+            menu.RemoveItem("credits");
+
+            Assert.Equal("menuchange", menu.Action());
+        }
+
+        [Fact]
         public void TickerStartsAtItsMinimumAndStepsWithinItsBounds()
         {
             MenuTicker ticker = new MenuTicker("Score limit", "scoreTicker", 5, 100, 5);

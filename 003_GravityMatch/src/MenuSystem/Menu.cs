@@ -232,6 +232,7 @@ namespace GravityMatch.MenuSystem
             if (index > -1 && index < menuItems.Count)
             {
                 menuItems.RemoveAt(index);
+                ClampMenuSelection();
             }
         }
 
