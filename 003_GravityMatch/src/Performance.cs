@@ -36,6 +36,7 @@ namespace GravityMatch
         public void Update(int Milliseconds)
         {
             this.time += Milliseconds;
+            this.update++;
 
             if (this.time >= 1000)
             {
@@ -45,8 +46,6 @@ namespace GravityMatch
                 this.time = 0;
                 this.update = 0;
             }
-            else
-                this.update++;
         }
 
         public void FrameDrawal()
