@@ -548,8 +548,9 @@ namespace GravityMatch.Tests
                 }
                 Assert.True(rock.alive);
                 // each hit's debris flies off at a random depth speed, not always 5
-                Assert.Equal(12, DebrisDepths().Count);
-                Assert.DoesNotContain(5f, DebrisDepths());
+                List<float> depths = DebrisDepths();
+                Assert.Equal(12, depths.Count);
+                Assert.DoesNotContain(5f, depths);
 
                 Rock(world, 0, 250, 250, Variables.ASTEROID_KILLSCALE + 0.2f).Damage(D.EMBulletMk1);
                 Assert.False(rock.alive);
